@@ -3,8 +3,8 @@
 // the provider packets are kept for the life of the process. Run with Mono: KFdPresuWCF.exe <port>
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;

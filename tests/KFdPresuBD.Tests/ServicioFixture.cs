@@ -15,6 +15,7 @@ namespace KFdPresuBD.Tests
     {
         public string Puerto { get; private set; }
         public List<string> Salida { get; } = new List<string>();
+        private readonly string programa;
         private Process proceso;
 
         public ServicioFixture()
@@ -23,17 +24,18 @@ namespace KFdPresuBD.Tests
             libre.Start();
             this.Puerto = ((IPEndPoint)libre.LocalEndpoint).Port.ToString();
             libre.Stop();
-            this.Iniciar();
-        }
-
-        public void Iniciar()
-        {
             string raiz = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(raiz, "KFdPresuBD.slnx")))
             {
                 raiz = Path.GetDirectoryName(raiz.TrimEnd(Path.DirectorySeparatorChar));
             }
-            ProcessStartInfo inicio = new ProcessStartInfo("mono", Path.Combine(raiz, "stubs/KFdPresuWCF/bin/Debug/net48/KFdPresuWCF.exe") + " " + this.Puerto);
+            this.programa = Path.Combine(raiz, "stubs/KFdPresuWCF/bin/Debug/net48/KFdPresuWCF.exe");
+            this.Iniciar();
+        }
+
+        public void Iniciar()
+        {
+            ProcessStartInfo inicio = new ProcessStartInfo("mono", this.programa + " " + this.Puerto);
             inicio.RedirectStandardOutput = true;
             lock (this.Salida)
             {
