@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace KFdPresuBD.Tests
@@ -131,6 +132,19 @@ namespace KFdPresuBD.Tests
             Assert.Contains("El tiempo de inactividad ha sido superado", perdido.Message);
             Assert.Throws<COMException>(() => generico.Generic(new object[] { "a" }, out datos));
             generico.Dispose();
+
+            // Sin respuesta a tiempo, el servidor pudo aplicar los cambios: se conecta de nuevo pero no los reenvía.
+            using (Intermediario intermediario = new Intermediario(this.servicio.Puerto))
+            {
+                sql = this.Conectar("ana");
+                actualiza = this.Conectar("ana");
+                intermediario.Cortar();
+                Task<COMException> sinRespuesta = Task.Run(() => Assert.Throws<COMException>(() => actualiza.AS_ApplyUpdates("dspDemora", paquete, -1, out cuenta, ref ownerData)));
+                COMException demora = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "INSERT D" }, out datos, out error));
+                Assert.Contains("El tiempo de inactividad ha sido superado", demora.Message);
+                Assert.Contains("El tiempo de inactividad ha sido superado", sinRespuesta.Result.Message);
+                Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 3" }, out datos, out error));
+            }
         }
 
         [Fact]

@@ -56,14 +56,10 @@ namespace KFdPresuBD
                 else
                     return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException error)
             {
                 this.InicializaServer();
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                else
-                    return result;
+                throw new COMException(error.GetType().FullName + Message);
             }
             catch (Exception error)
             {
@@ -501,15 +497,10 @@ namespace KFdPresuBD
                 pDataOUT = vDataOut;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException error)
             {
                 InicializaServer();
-
-                object pDataIN1 = (object[])pDataIN;
-                object[] vDataOut;
-                int result = this.com.EjecutarSQL((object[])pDataIN1, out vDataOut, out pStError);
-                pDataOUT = vDataOut;
-                return result;
+                throw new COMException(error.GetType().FullName + "  " + Message);
             }
             catch (Exception error)
             {
