@@ -18,7 +18,8 @@ namespace KFdPresuBD.Tests
 
         public Intermediario(string puerto)
         {
-            this.escucha = new TcpListener(IPAddress.IPv6Loopback, int.Parse(puerto));
+            int numeroPuerto = int.Parse(puerto);
+            this.escucha = new TcpListener(IPAddress.IPv6Loopback, numeroPuerto);
             this.escucha.Start();
             Task.Run(async () =>
             {
@@ -27,7 +28,7 @@ namespace KFdPresuBD.Tests
                     TcpClient cliente = await this.escucha.AcceptTcpClientAsync();
                     int numero = Interlocked.Increment(ref this.conexiones);
                     TcpClient servicio = new TcpClient();
-                    servicio.Connect(IPAddress.Loopback, int.Parse(puerto));
+                    servicio.Connect(IPAddress.Loopback, numeroPuerto);
                     _ = Pasar(cliente.GetStream(), servicio.GetStream(), () => false);
                     _ = Pasar(servicio.GetStream(), cliente.GetStream(), () => numero <= this.cortadas);
                 }
