@@ -1,7 +1,6 @@
 using Midas;
 using System;
 using System.ServiceModel;
-using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using KactusDiscovery;
 using KFdPresuBD.ServiceReference;
