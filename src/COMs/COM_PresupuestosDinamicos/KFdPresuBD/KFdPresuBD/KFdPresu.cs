@@ -476,9 +476,8 @@ namespace KFdPresuBD
         {
             try
             {
-                object pDataIN1 = (object[])pDataIN;
                 object[] vDataOut;
-                int result = this.com.EjecutarSQL((object[])pDataIN1, out vDataOut, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out vDataOut, out pStError);
                 pDataOUT = vDataOut;
                 return result;
             }
@@ -490,9 +489,8 @@ namespace KFdPresuBD
             {
                 InicializaServer();
 
-                object pDataIN1 = (object[])pDataIN;
                 object[] vDataOut;
-                int result = this.com.EjecutarSQL((object[])pDataIN1, out vDataOut, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out vDataOut, out pStError);
                 pDataOUT = vDataOut;
                 return result;
             }
