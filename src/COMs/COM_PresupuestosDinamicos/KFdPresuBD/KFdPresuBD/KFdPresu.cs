@@ -316,19 +316,19 @@ namespace KFdPresuBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] pDataIN1;
+            object[] vDataIn;
             if (pDataIN is System.DBNull)
             {
-                pDataIN1 = new object[1];
-                pDataIN1[0] = "";
+                vDataIn = new object[1];
+                vDataIn[0] = "";
             }
             else
-                pDataIN1 = (object[])pDataIN;
+                vDataIn = (object[])pDataIN;
 
             try
             {
                 object[] vDataOut;
-                int result = this.com.Generic(pDataIN1, out vDataOut);
+                int result = this.com.Generic(vDataIn, out vDataOut);
                 pDataOUT = vDataOut;
                 return result;
             }
